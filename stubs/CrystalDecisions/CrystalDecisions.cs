@@ -33,8 +33,11 @@ namespace CrystalDecisions.CrystalReports.Engine
 				return;
 			Database.Tables.Clear();
 			foreach (string line in File.ReadAllLines(filename))
-				if (line.Trim() != "")
-					Database.Tables.Add(line.Trim());
+			{
+				string name = line.Trim();
+				if (name != "")
+					Database.Tables.Add(name);
+			}
 			FilePath = filename;
 			IsLoaded = true;
 		}
