@@ -104,7 +104,17 @@ namespace VisuEtat
 
 				// Ajout du fichier XML en tant que source de donnée
 				DataSet set = new DataSet();
-			    set.ReadXml(xmlFile);
+				try
+				{
+					set.ReadXml(xmlFile);
+				}
+				catch (System.Xml.XmlException e)
+				{
+					// A data file that is not XML, such as a spreadsheet, is reported and leaves the
+					// viewer empty.
+					System.Windows.Forms.MessageBox.Show(e.Message, xmlFile);
+					return;
+				}
 				cDoc.SetDataSource(set);
 			}
 
@@ -199,7 +209,16 @@ namespace VisuEtat
 				{
 					// Ajout du fichier de données
 					DataSet set = new DataSet();
-				    set.ReadXml(xmlFile);
+					try
+					{
+						set.ReadXml(xmlFile);
+					}
+					catch (System.Xml.XmlException e)
+					{
+						// A data file that is not XML is reported, and the program ends.
+						System.Windows.Forms.MessageBox.Show(e.Message, xmlFile);
+						return;
+					}
 					cDoc.SetDataSource(set);
 
 					// Exportation du rapport
@@ -217,8 +236,8 @@ namespace VisuEtat
 						expFile = "";
 
 					// The program ends here only when the export ran and the fourth argument is
-					// exactly "1". In every other case, including a completed export, it goes on
-					// to open the viewer window.
+					// exactly "1", and above when the data file is not XML. In every other case,
+					// including a completed export, it goes on to open the viewer window.
 					if (expFile != "" && viewFile == "1")
 					{
 						// Ouverture du fichier exporté avec l'application associée

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -17,7 +18,7 @@ namespace VisuEtat.Tests
 		private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 		private readonly string rpt;
 		private readonly string xml;
-		private string shownTitle;
+		private readonly List<string> shownTitles = new List<string>();
 
 		public MainFormTests()
 		{
@@ -55,17 +56,17 @@ namespace VisuEtat.Tests
 		}
 
 		/// <summary>
-		/// Runs Main as the program starts; the window it opens, if any, is closed once shown and its
-		/// title kept in shownTitle.
+		/// Runs Main as the program starts; each window or message it opens is closed once shown and
+		/// its title kept in shownTitles.
 		/// </summary>
 		private void RunMain(params string[] args)
 		{
-			shownTitle = null;
+			shownTitles.Clear();
 			EventHandler close = (sender, e) =>
 			{
 				foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
 				{
-					shownTitle = form.Text;
+					shownTitles.Add(form.Text);
 					form.Close();
 				}
 			};
@@ -92,10 +93,16 @@ namespace VisuEtat.Tests
 				string file = Path.Combine(dir, "out." + extension);
 				RunMain(rpt, xml, file, "0");
 				Assert.Equal(new[] { format }.Concat(Report("Dupont")), File.ReadAllLines(file));
-				Assert.NotNull(shownTitle);
+				Assert.NotEmpty(shownTitles);
 			}
 			RunMain(rpt, xml, Path.Combine(dir, "out.txt"), "0");
 			Assert.False(File.Exists(Path.Combine(dir, "out.txt")));
+
+			// A data file that is not XML is reported, and nothing is exported.
+			string xls = Write("d.xls", "\u00d0\u00cf\u0011\u00e0");
+			RunMain(rpt, xls, Path.Combine(dir, "d.pdf"), "0");
+			Assert.Equal(new[] { xls }, shownTitles);
+			Assert.False(File.Exists(Path.Combine(dir, "d.pdf")));
 		}
 
 		[Fact]
@@ -111,7 +118,7 @@ namespace VisuEtat.Tests
 				// Mono 6.8 cannot open a document with its application.
 			}
 			Assert.True(File.Exists(file));
-			Assert.Null(shownTitle);
+			Assert.Empty(shownTitles);
 		}
 
 		[Fact]
@@ -127,6 +134,12 @@ namespace VisuEtat.Tests
 			MainForm.xmlFile = Path.Combine(dir, "absent.xml");
 			using (MainForm form = new MainForm())
 				Assert.Equal(new[] { "vide.rpt" }, ViewerLines(form));
+
+			// A data file that is not XML, such as a spreadsheet, is reported; the window still opens.
+			string xls = Write("d.xls", "\u00d0\u00cf\u0011\u00e0");
+			RunMain(rpt, xls);
+			Assert.Equal(2, shownTitles.Count);
+			Assert.Equal(xls, shownTitles[0]);
 		}
 
 		[Fact]
@@ -148,12 +161,12 @@ namespace VisuEtat.Tests
 		{
 			// The report is not loaded: the window keeps the title that InitializeComponent gives it.
 			RunMain(Path.Combine(dir, "absent.rpt"), xml);
-			string defaultTitle = shownTitle;
+			string defaultTitle = shownTitles.Single();
 			Assert.NotEmpty(defaultTitle);
 			RunMain(rpt, xml);
-			Assert.Equal(defaultTitle, shownTitle);
+			Assert.Equal(new[] { defaultTitle }, shownTitles);
 			RunMain(rpt, xml, Path.Combine(dir, "out.pdf"), "0", "Mon état");
-			Assert.Equal("Mon état", shownTitle);
+			Assert.Equal(new[] { "Mon état" }, shownTitles);
 		}
 	}
 }
