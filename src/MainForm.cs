@@ -50,8 +50,10 @@ namespace VisuEtat
 					cDoc.SetDataSource(set);
 				}
 
-				// Affichage de l'état
+				// Affichage de l'état, puis fermeture du document affiché jusque-là
+				ReportDocument shownDoc = (ReportDocument)this.crystalReportViewer.ReportSource;
 				this.crystalReportViewer.ReportSource = cDoc;
+				shownDoc.Close();
 			}
 			return;
 		}
@@ -94,7 +96,7 @@ namespace VisuEtat
 					System.Windows.Forms.OpenFileDialog ofd = new System.Windows.Forms.OpenFileDialog();
 					ofd.Title = "Sélectionnez le fichier de données";
 					ofd.Filter = "Fichiers XML (*.xml)|*.xml|Fichiers XLS (*.xls)|*.xls|Tous les fichiers (*.*)|*.*";
-					ofd.InitialDirectory = (xmlFile != "" ? xmlFile : cDoc.FilePath);
+					ofd.InitialDirectory = System.IO.Path.GetDirectoryName(xmlFile != "" ? xmlFile : cDoc.FilePath);
 					// Cancelling here leaves the viewer empty, with the default title and no
 					// refresh handler attached.
 					if (ofd.ShowDialog() != System.Windows.Forms.DialogResult.OK)
@@ -222,18 +224,19 @@ namespace VisuEtat
 					cDoc.SetDataSource(set);
 
 					// Exportation du rapport
-					if (expFile.EndsWith("pdf"))
+					if (expFile.ToLower().EndsWith("pdf"))
 					    cDoc.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, expFile);
-					else if (expFile.EndsWith("xls"))
+					else if (expFile.ToLower().EndsWith("xls"))
 					    cDoc.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.Excel, expFile);
-					else if (expFile.EndsWith("rtf"))
+					else if (expFile.ToLower().EndsWith("rtf"))
 					    cDoc.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.RichText, expFile);
-					else if (expFile.EndsWith("doc"))
+					else if (expFile.ToLower().EndsWith("doc"))
 					    cDoc.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.WordForWindows, expFile);
-					else if (expFile.EndsWith("htm"))
+					else if (expFile.ToLower().EndsWith("htm"))
 					    cDoc.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.HTML40, expFile);
 					else
 						expFile = "";
+					cDoc.Close();
 
 					// The program ends here only when the export ran and the fourth argument is
 					// exactly "1", and above when the data file is not XML. In every other case,

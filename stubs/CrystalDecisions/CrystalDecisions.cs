@@ -42,6 +42,12 @@ namespace CrystalDecisions.CrystalReports.Engine
 			IsLoaded = true;
 		}
 
+		public void Close()
+		{
+			dataSet = null;
+			IsLoaded = false;
+		}
+
 		public void SetDataSource(DataSet dataSet)
 		{
 			this.dataSet = dataSet;
