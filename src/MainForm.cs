@@ -244,10 +244,9 @@ namespace VisuEtat
 					if (expFile != "" && viewFile == "1")
 					{
 						// Ouverture du fichier exporté avec l'application associée
-						System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo(expFile);
 						// Starting a file path opens it with the application associated with its
 						// extension.
-						System.Diagnostics.Process.Start(psi);
+						System.Diagnostics.Process.Start(expFile);
 						return;
 					}
 				}
