@@ -224,15 +224,15 @@ namespace VisuEtat
 					cDoc.SetDataSource(set);
 
 					// Exportation du rapport
-					if (expFile.ToLower().EndsWith("pdf"))
+					if (expFile.EndsWith("pdf", StringComparison.OrdinalIgnoreCase))
 					    cDoc.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, expFile);
-					else if (expFile.ToLower().EndsWith("xls"))
+					else if (expFile.EndsWith("xls", StringComparison.OrdinalIgnoreCase))
 					    cDoc.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.Excel, expFile);
-					else if (expFile.ToLower().EndsWith("rtf"))
+					else if (expFile.EndsWith("rtf", StringComparison.OrdinalIgnoreCase))
 					    cDoc.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.RichText, expFile);
-					else if (expFile.ToLower().EndsWith("doc"))
+					else if (expFile.EndsWith("doc", StringComparison.OrdinalIgnoreCase))
 					    cDoc.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.WordForWindows, expFile);
-					else if (expFile.ToLower().EndsWith("htm"))
+					else if (expFile.EndsWith("htm", StringComparison.OrdinalIgnoreCase))
 					    cDoc.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.HTML40, expFile);
 					else
 						expFile = "";
